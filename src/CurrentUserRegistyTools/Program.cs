@@ -24,7 +24,7 @@ namespace CurrentUserRegistyTools
 					flag = rt.Write (Registry.CurrentUser, args[1], args[2], args[3]);
 					break;
 				case "RegistryValueExists":
-					flag = rt.RegistryValueExists (Registry.CurrentUser, args[1], args[3]);
+					flag = rt.RegistryValueExists (Registry.CurrentUser, args[1], args[2].ToUpper());
 					break;
 				default:
 					Console.Error.WriteLine ("type " + args[0] + " is not valid.");

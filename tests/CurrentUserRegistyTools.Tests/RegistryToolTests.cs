@@ -31,6 +31,8 @@ namespace CurrentUserRegistyTools.Tests
 		{
 			Assert.Equal(0, Run("Write", key, "Setup", "setup.exe /quiet"));
 			Assert.Equal("setup.exe /quiet", rt.Read(Registry.CurrentUser, key, "Setup"));
+			Assert.Equal(0, Run("RegistryValueExists", key, "Setup"));
+			Assert.Equal(1, Run("RegistryValueExists", key, "Missing"));
 			Assert.Equal(10, Run("Write", key));
 			Assert.Equal(11, Run("Delete", key, "Setup"));
 		}
