@@ -338,7 +338,7 @@ namespace CurrentUserRegistyTools.Core
 				//Establecemos para sistemas de 64 bits el registro en 64 bist
 				rk = GetRegistryVersion(rk);
 				//Buscamos la subclave en la llave de registro especificada
-				using (RegistryKey sk1 = rk.OpenSubKey(subKey))
+				using (RegistryKey sk1 = rk.OpenSubKey(subKey, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.ChangePermissions | RegistryRights.ReadKey))
 				{
 					// Get a ACL reflecting the current state of the registry key security.
 					RegistrySecurity racl = sk1.GetAccessControl();
@@ -348,7 +348,7 @@ namespace CurrentUserRegistyTools.Core
 						RegistryRights.FullControl,
 						InheritanceFlags.ContainerInherit, PropagationFlags.InheritOnly, AccessControlType.Allow));
 					// Set the new access settings.
-					rk.SetAccessControl(racl);
+					sk1.SetAccessControl(racl);
 
 					bRet = true;
 				}
