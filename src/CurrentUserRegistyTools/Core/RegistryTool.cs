@@ -346,7 +346,7 @@ namespace CurrentUserRegistyTools.Core
 					racl.AddAccessRule(new RegistryAccessRule(
 						user,
 						RegistryRights.FullControl,
-						InheritanceFlags.ContainerInherit, PropagationFlags.InheritOnly, AccessControlType.Allow));
+						InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow));
 					// Set the new access settings.
 					sk1.SetAccessControl(racl);
 
