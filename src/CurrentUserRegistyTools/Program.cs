@@ -1,5 +1,5 @@
 using System;
-using Cot = CurrentUserRegistyTools.Core;
+using CurrentUserRegistyTools.Core;
 using Microsoft.Win32;
 
 
@@ -16,7 +16,7 @@ namespace CurrentUserRegistyTools
 				return 10;
 			}
 
-			Cot.RegistryTool rt = new Cot.RegistryTool();
+			RegistryTool rt = new RegistryTool();
 			bool flag = false;
 
 			switch (args[0]) {
