@@ -17,14 +17,14 @@ namespace CurrentUserRegistyTools
 			}
 
 			RegistryTool rt = new RegistryTool();
-			bool flag = false;
+			bool done = false;
 
 			switch (args[0]) {
 				case "Write":
-					flag = rt.Write (Registry.CurrentUser, args[1], args[2], args[3]);
+					done = rt.Write (Registry.CurrentUser, args[1], args[2], args[3]);
 					break;
 				case "RegistryValueExists":
-					flag = rt.RegistryValueExists (Registry.CurrentUser, args[1], args[2].ToUpper());
+					done = rt.RegistryValueExists (Registry.CurrentUser, args[1], args[2].ToUpper());
 					break;
 				default:
 					Console.Error.WriteLine ("type " + args[0] + " is not valid.");
@@ -32,7 +32,7 @@ namespace CurrentUserRegistyTools
 					return 11;
 			}
 
-			if (!flag)
+			if (!done)
 			{
 				return 1;
 			}
